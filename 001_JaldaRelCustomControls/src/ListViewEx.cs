@@ -184,6 +184,8 @@ namespace JaldaRel.CustomControls
             // Becoming a child of the list lets the control draw over the cells. Its bounds are
             // set later in WndProc.
             Controls.Add(c);
+            // Places the control at once; Mono sends the list no paint message of its own.
+            Invalidate();
         }
 
         /// <summary>
@@ -340,6 +342,14 @@ namespace JaldaRel.CustomControls
         public void InsertItemToBase(int index, ListViewItemEx listViewItemEx)
         {
             base.Items.Insert(index, listViewItemEx);
+        }
+
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            // Mono sends the list no paint message of its own, so embedded controls would not be
+            // placed when it is shown.
+            Invalidate();
         }
 
         protected override void OnNotifyMessage(Message m)

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 
@@ -425,7 +426,9 @@ namespace JaldaRel.CustomControls
         {
             // SubItems is shared, not copied, so the clone refers to the same controls. Parent is
             // copied so the clone can be shown again in the same collection.
-            var item = base.Clone() as ListViewItemEx;
+            // Mono's ListViewItem.Clone makes a plain ListViewItem; its subitems then seed the copy.
+            var copy = (ListViewItem)base.Clone();
+            var item = copy as ListViewItemEx ?? new ListViewItemEx(copy.SubItems.Cast<ListViewSubItem>().ToArray(), copy.ImageIndex) { Tag = copy.Tag, Name = copy.Name };
             item.SubItems = SubItems;
             item.Parent = Parent;
             return item;
