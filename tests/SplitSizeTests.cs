@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JaldaRel.Data.Classes;
@@ -43,6 +44,30 @@ namespace PstSplitter.Tests
             Assert.Equal(new[] { "c" }, Subjects(second, "Inbox"));
             Assert.True(new FileInfo(first).Length <= 1024 * 1024);
             Assert.Equal(copy ? new[] { "a", "b", "c" } : new string[0], Subjects(source, "Inbox"));
+        }
+
+        [Fact]
+        public void ItemsLargerThanTheLimitIgnoredAndHiddenFoldersStay()
+        {
+            var folder = NewFolder();
+            var source = Write(folder, "mail",
+                Folder("Inbox", 6, Item("small"), Item("huge", Prop(0x1000001F, Body(1100000)))),
+                Folder("Ignored", 0, Item("ignored")),
+                Folder("Hidden", 0, Prop(0x10F4000B, "true"), Item("hidden")));
+            var settings = new GeneralSettings();
+            settings.SplitSize.PstFiles.Add(new PstInfo { Path = source });
+            settings.SplitSize.IgnoredFolders[source] = new List<string> { @"\\mail\Ignored" };
+            settings.SplitSize.DestinationFolder = folder;
+            settings.SplitSize.Size = 1;
+            settings.SplitSize.SizeType = SizeTypes.MB;
+
+            var splitter = Split(SplitTypes.Size, settings);
+
+            Assert.Equal(1, splitter.NewFilesCount);
+            Assert.Equal(new[] { "small" }, Subjects(Path.Combine(folder, "mail0.pst"), "Inbox"));
+            Assert.Equal(new[] { "huge" }, Subjects(source, "Inbox"));
+            Assert.Equal(new[] { "ignored" }, Subjects(source, "Ignored"));
+            Assert.Equal(new[] { "hidden" }, Subjects(source, "Hidden"));
         }
     }
 }
