@@ -29,19 +29,20 @@ namespace PstSplitter.Tests
         }
 
         [Fact]
-        public void MissingSourceFailsTheBackupAndIsNotSplit()
+        public void MissingSourcesFailTheBackupAndAreNotSplitWithOneWarning()
         {
             var folder = NewFolder();
             var settings = new GeneralSettings();
             settings.SplitSize.PstFiles.Add(new PstInfo { Path = Path.Combine(folder, "missing.pst") });
+            settings.SplitSize.PstFiles.Add(new PstInfo { Path = Path.Combine(folder, "missing too.pst") });
             settings.SplitSize.DestinationFolder = folder;
             settings.SplitSize.MakeBackup = true;
 
             var splitter = Split(SplitTypes.Size, settings);
 
-            Assert.Equal(1, splitter.FailedFilesCount);
+            Assert.Equal(2, splitter.FailedFilesCount);
             Assert.Equal(0, splitter.NewFilesCount);
-            Assert.Contains(splitter.WarningList, w => w.StartsWith("Failed to copy destination PST to backup!"));
+            Assert.Equal(new[] { "Failed to copy destination PST to backup! Continuing without backup." }, splitter.WarningList);
             Assert.Empty(Directory.GetFiles(folder));
         }
     }

@@ -72,7 +72,7 @@ namespace PstSplitter.Tests
             return folder.Elements("item").Select(i => i.Elements("p").First(p => (string)p.Attribute("tag") == "0037001F").Value).OrderBy(s => s).ToArray();
         }
 
-        public static JaldaRel.Splitter.PstSplitter Split(SplitTypes splitType, GeneralSettings settings)
+        public static JaldaRel.Splitter.PstSplitter Split(SplitTypes splitType, GeneralSettings settings, bool cancel = false)
         {
             var splitter = new JaldaRel.Splitter.PstSplitter();
             var worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
@@ -87,6 +87,8 @@ namespace PstSplitter.Tests
                     done.Set();
                 };
                 worker.RunWorkerAsync();
+                if (cancel)
+                    worker.CancelAsync();
                 done.WaitOne();
             }
             if (error != null)

@@ -69,5 +69,21 @@ namespace PstSplitter.Tests
             Assert.Equal(new[] { "ignored" }, Subjects(source, "Ignored"));
             Assert.Equal(new[] { "hidden" }, Subjects(source, "Hidden"));
         }
+
+        [Fact]
+        public void CancellingTheWorkerStopsBeforeTheMove()
+        {
+            var folder = NewFolder();
+            var source = Write(folder, "mail", Folder("Inbox", 6, Item("a"), Item("b")));
+            var settings = new GeneralSettings();
+            settings.SplitSize.PstFiles.Add(new PstInfo { Path = source });
+            settings.SplitSize.DestinationFolder = Directory.CreateDirectory(Path.Combine(folder, "out")).FullName;
+
+            var splitter = Split(SplitTypes.Size, settings, true);
+
+            Assert.Equal(0, splitter.NewFilesCount);
+            Assert.Empty(Directory.GetFiles(settings.SplitSize.DestinationFolder));
+            Assert.Equal(new[] { "a", "b" }, Subjects(source, "Inbox"));
+        }
     }
 }
