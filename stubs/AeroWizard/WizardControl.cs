@@ -162,14 +162,14 @@ namespace AeroWizard
 
         public ContextMenuStrip DropDownMenu { get; set; }
 
-        protected override void OnMouseUp(MouseEventArgs mevent)
+        protected override void OnClick(EventArgs e)
         {
-            if (mevent.X >= Width - ArrowWidth && DropDownMenu != null)
+            if (DropDownMenu != null && PointToClient(MousePosition).X >= Width - ArrowWidth)
             {
                 DropDownMenu.Show(this, 0, Height);
                 return;
             }
-            base.OnMouseUp(mevent);
+            base.OnClick(e);
         }
 
         protected override void OnPaint(PaintEventArgs pevent)

@@ -90,7 +90,7 @@ namespace Redemption
 
         internal XDocument Document { get; private set; }
 
-        public string Name
+        internal string Name
         {
             get { return (string)Document.Root.Attribute("name"); }
         }
