@@ -24,6 +24,7 @@ namespace AeroWizard
         private readonly Button finishButton = new Button { AutoSize = true };
         private readonly Button cancelButton = new Button { AutoSize = true };
         private Icon icon;
+        private WizardPage selectedPage;
 
         public WizardControl()
         {
@@ -46,8 +47,6 @@ namespace AeroWizard
         public event EventHandler Cancelled;
 
         public List<WizardPage> Pages { get; private set; }
-
-        public WizardPage SelectedPage { get; private set; }
 
         public string Title
         {
@@ -98,7 +97,7 @@ namespace AeroWizard
             pageArea.Controls.Clear();
             page.Dock = DockStyle.Fill;
             pageArea.Controls.Add(page);
-            SelectedPage = page;
+            selectedPage = page;
             finishButton.Text = page.IsFinishPage ? FinishButtonText : "Next";
             btnBack.Enabled = page.AllowBack;
             btnBack.Visible = page.ShowBack;
@@ -110,8 +109,8 @@ namespace AeroWizard
         /// </summary>
         private void OnFinished()
         {
-            int next = Pages.IndexOf(SelectedPage) + 1;
-            if (SelectedPage.IsFinishPage || next >= Pages.Count)
+            int next = Pages.IndexOf(selectedPage) + 1;
+            if (selectedPage.IsFinishPage || next >= Pages.Count)
             {
                 Finished?.Invoke(this, EventArgs.Empty);
             }
