@@ -77,7 +77,9 @@ namespace Redemption
                     new XElement("folder", new XAttribute("name", "Top of Personal Folders"), new XAttribute("class", "IPM.Note"))));
             }
 
-            foreach (var element in Document.Descendants().Where(e => (e.Name == "folder" || e.Name == "item") && e.Attribute("id") == null))
+            // New files and elements written without an entry ID are saved once they have one.
+            var withoutId = Document.Descendants().Where(e => (e.Name == "folder" || e.Name == "item") && e.Attribute("id") == null).ToList();
+            foreach (var element in withoutId)
             {
                 element.SetAttributeValue("id", Guid.NewGuid().ToString("N").ToUpperInvariant());
             }
@@ -85,7 +87,10 @@ namespace Redemption
             {
                 GetNamedPropertyTag((string)named.Attribute("guid"), Convert.ToInt32((string)named.Attribute("lid"), 16));
             }
-            Save();
+            if (withoutId.Count > 0 || !File.Exists(path))
+            {
+                Save();
+            }
         }
 
         internal XDocument Document { get; private set; }

@@ -18,6 +18,7 @@ namespace Redemption
 
         private readonly RDOFolder folder;
         private Restriction restriction;
+        private List<System.Xml.Linq.XElement> rows;
         private int position;
 
         internal MAPITable(RDOFolder folder)
@@ -32,11 +33,12 @@ namespace Redemption
 
         public int RowCount
         {
-            get { return Rows().Count(); }
+            get { return Rows().Count; }
         }
 
         public void GoToFirst()
         {
+            rows = null;
             position = 0;
         }
 
@@ -57,12 +59,16 @@ namespace Redemption
         internal void Restrict(Restriction value)
         {
             restriction = value;
+            rows = null;
             position = 0;
         }
 
-        private IEnumerable<System.Xml.Linq.XElement> Rows()
+        /// <summary>
+        /// The items that pass the restriction, worked out once per restriction or GoToFirst.
+        /// </summary>
+        private List<System.Xml.Linq.XElement> Rows()
         {
-            return folder.Element.Elements("item").Where(item => restriction == null || restriction.Matches(tag => folder.Store.GetValue(item, tag)));
+            return rows ?? (rows = folder.Element.Elements("item").Where(item => restriction == null || restriction.Matches(tag => folder.Store.GetValue(item, tag))).ToList());
         }
     }
 
