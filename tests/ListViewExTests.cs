@@ -95,6 +95,16 @@ namespace PstSplitter.Tests
                 Assert.Equal(new[] { "a", "b" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
                 list.ClickColumn(1);
                 Assert.Equal(new[] { "b", "a" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
+                // Column 0 holds the item's own text and sorts in both orders too.
+                list.ClickColumn(0);
+                Assert.Equal(new[] { "a", "b" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
+                list.ClickColumn(0);
+                Assert.Equal(new[] { "b", "a" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
+
+                a.Selected = true;
+                Assert.Same(a, list.SelectedItem);
+                list.Items.Clear();
+                Assert.Empty(((ListView)list).Items);
             }
         }
     }

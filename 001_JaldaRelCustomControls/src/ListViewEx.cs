@@ -60,12 +60,13 @@ namespace JaldaRel.CustomControls
         /// <returns>A <see cref="ListViewItemEx"/> that represents the selected item in this control.</returns>
         public ListViewItemEx SelectedItem
         {
-            // Walks the inherited enumerator, which yields the rows currently in the native list.
-            // Hidden rows are never returned, and every row must be a ListViewItemEx or the cast
-            // throws. Returns null when nothing is selected.
+            // Walks the rows currently in the native list (under Mono the extended Items'
+            // inherited enumerator has a list of its own). Hidden rows are never returned, and
+            // every row must be a ListViewItemEx or the cast throws. Returns null when nothing is
+            // selected.
             get
             {
-                foreach (ListViewItemEx listViewItem in Items)
+                foreach (ListViewItemEx listViewItem in base.Items)
                 {
                     if (listViewItem.Selected)
                     {

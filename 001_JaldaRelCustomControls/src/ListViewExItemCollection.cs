@@ -57,7 +57,9 @@ namespace JaldaRel.CustomControls
 
         public override void Clear()
         {
-            base.Clear();
+            // The list view's own rows: under Mono the inherited list of this collection is a
+            // separate, empty one.
+            ((ListView)listView).Items.Clear();
             Items.Clear();
             HiddenItems.Clear();
             hiddenItemsPositions.Clear();

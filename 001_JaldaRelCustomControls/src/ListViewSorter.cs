@@ -68,15 +68,16 @@ namespace JaldaRel.CustomControls
             var lvi2 = (ListViewItemEx)o1;
 
             string strVal;
-            // Controls compare by Text and other values by ToString. ByColumn must be below both
-            // items' SubItems count, or the indexer throws.
+            // Controls and subitems compare by Text and other values by ToString (Mono's
+            // ListViewSubItem.ToString gives the same text for every row). ByColumn must be below
+            // both items' SubItems count, or the indexer throws.
             if (lvi1.SubItems[ByColumn] is Control)
             {
                 strVal = ((Control)lvi1.SubItems[ByColumn]).Text;
             }
             else
             {
-                strVal = lvi1.SubItems[ByColumn].ToString();
+                strVal = (lvi1.SubItems[ByColumn] as ListViewItem.ListViewSubItem)?.Text ?? lvi1.SubItems[ByColumn].ToString();
             }
             string strVal1;
             if (lvi1.SubItems[ByColumn] is Control)
@@ -85,7 +86,7 @@ namespace JaldaRel.CustomControls
             }
             else
             {
-                strVal1 = lvi2.SubItems[ByColumn].ToString();
+                strVal1 = (lvi2.SubItems[ByColumn] as ListViewItem.ListViewSubItem)?.Text ?? lvi2.SubItems[ByColumn].ToString();
             }
 
             // The order is read from lvi1's list view, so the item must belong to one.
