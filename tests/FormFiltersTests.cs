@@ -18,7 +18,7 @@ namespace PstSplitter.Tests
 {
     public class FormFiltersTests
     {
-        private static IEnumerable<Control> All(Control parent)
+        internal static IEnumerable<Control> All(Control parent)
         {
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
         }
@@ -32,7 +32,7 @@ namespace PstSplitter.Tests
         /// <summary>
         /// Runs action on the dialog, other than owner, that the next step opens, once it is shown.
         /// </summary>
-        private static void WhenOpened<T>(Form owner, Action<T> action) where T : Form
+        internal static void WhenOpened<T>(Form owner, Action<T> action) where T : Form
         {
             var timer = new Timer { Interval = 100 };
             timer.Tick += (sender, e) =>

@@ -139,6 +139,8 @@ namespace PstSplitter
 
         private void WcFiltersWizardFinished(object sender, EventArgs e)
         {
+            // Only OK leads to the split; Cancel and any other close leave DialogResult at Cancel.
+            DialogResult = DialogResult.OK;
             Close();
         }
 

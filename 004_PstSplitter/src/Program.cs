@@ -15,7 +15,7 @@ namespace PstSplitter
     {
         /// <summary>
         /// PstSplitter.exe &lt;SplitType&gt; [settings file]: opens the Filters dialog on the split type's
-        /// settings, then splits. Auto uses the user's Auto-Archive.settings.
+        /// settings, then splits on OK. Auto uses the user's Auto-Archive.settings.
         /// </summary>
         [STAThread]
         private static int Main(string[] args)
@@ -49,9 +49,14 @@ namespace PstSplitter
             }
 
             Application.EnableVisualStyles();
-            Application.Run(splitType == SplitTypes.SelectedFolders
+            var dialog = splitType == SplitTypes.SelectedFolders
                 ? new FormFilters(ref lib4Team, ref filters, redemptionHelper, generalSettings.SplitSelectedFolders.SplitType)
-                : new FormFilters(ref lib4Team, ref filters, redemptionHelper));
+                : new FormFilters(ref lib4Team, ref filters, redemptionHelper);
+            if (dialog.ShowDialog() != DialogResult.OK)
+            {
+                Console.WriteLine("The split was cancelled.");
+                return 4;
+            }
 
             var splitter = new JaldaRel.Splitter.PstSplitter();
             var worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
@@ -62,18 +67,16 @@ namespace PstSplitter
                 Console.WriteLine("{0,3}% {1} {2}", e.ProgressPercentage, progress == null ? null : (object)progress.CurrentProgressStatus, progress == null ? null : progress.CurrentFile);
             };
             Exception error = null;
-            using (var done = new ManualResetEvent(false))
+            worker.RunWorkerCompleted += (sender, e) =>
             {
-                worker.RunWorkerCompleted += (sender, e) =>
-                {
-                    error = e.Error;
-                    done.Set();
-                };
-                // Progress is printed from the thread pool; the dialog's message loop has ended.
-                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-                worker.RunWorkerAsync();
-                done.WaitOne();
-            }
+                error = e.Error;
+                Application.ExitThread();
+            };
+            // Progress and the end are posted to this thread's message loop, so they are printed
+            // in the order they were reported.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            worker.RunWorkerAsync();
+            Application.Run();
 
             Console.WriteLine("New files: {0}", splitter.NewFilesCount);
             Console.WriteLine("Failed files: {0}", splitter.FailedFilesCount);
