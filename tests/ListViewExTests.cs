@@ -24,6 +24,11 @@ namespace PstSplitter.Tests
             return list.Items.Add(item);
         }
 
+        private static string[] Texts(ListView list)
+        {
+            return list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+        }
+
         private static void Pump()
         {
             for (int i = 0; i < 20; i++)
@@ -90,20 +95,39 @@ namespace PstSplitter.Tests
                 Assert.True(button.IsDisposed);
                 Assert.Null(list.FindEmbeddedControl(c, typeof(Button)));
 
-                // A new column shows its rows in ascending text order, the same column again reverses.
+                // A new column starts descending, the same column again reverses.
                 list.ClickColumn(1);
-                Assert.Equal(new[] { "a", "b" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.Equal(new[] { "b", "a" }, Texts(list));
                 list.ClickColumn(1);
-                Assert.Equal(new[] { "b", "a" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.Equal(new[] { "a", "b" }, Texts(list));
                 // Column 0 holds the item's own text and sorts in both orders too.
                 list.ClickColumn(0);
-                Assert.Equal(new[] { "a", "b" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.Equal(new[] { "b", "a" }, Texts(list));
                 list.ClickColumn(0);
-                Assert.Equal(new[] { "b", "a" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.Equal(new[] { "a", "b" }, Texts(list));
 
                 a.Selected = true;
                 Assert.Same(a, list.SelectedItem);
+
+                // A text cell sorts beside button cells by the buttons' text.
+                var d = new ListViewItemEx("d");
+                d.SubItems.Add("/d");
+                d.SubItems.Add("e");
+                list.Items.Add(d);
+                list.ClickColumn(2);
+                Assert.Equal(new[] { "d", "b", "a" }, Texts(list));
+
+                // Two rows hidden from the same position: Show finds the second one.
+                list.Items[0].Hide();
+                list.Items[0].Hide();
+                list.Items.Show(item => item.Text == "a");
+                Assert.Equal(2, list.Items.Count);
+                Assert.Equal("b", list.Items.HiddenItems.Keys.Single().Text);
+
+                // Clear disposes the controls of shown and hidden rows.
                 list.Items.Clear();
+                Assert.True(((Control)a.SubItems[2]).IsDisposed);
+                Assert.True(((Control)b.SubItems[2]).IsDisposed);
                 Assert.Empty(((ListView)list).Items);
             }
         }

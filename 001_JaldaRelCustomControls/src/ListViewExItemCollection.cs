@@ -57,6 +57,19 @@ namespace JaldaRel.CustomControls
 
         public override void Clear()
         {
+            // Detaches and disposes the embedded controls as Remove does; a hidden row's controls
+            // are detached already.
+            for (int i = Items.Count - 1; i >= 0; i--)
+            {
+                Remove(Items[i]);
+            }
+            foreach (var hiddenItem in HiddenItems.Keys)
+            {
+                foreach (object subItem in hiddenItem.SubItems)
+                {
+                    (subItem as Control)?.Dispose();
+                }
+            }
             // The list view's own rows: under Mono the inherited list of this collection is a
             // separate, empty one.
             ((ListView)listView).Items.Clear();
@@ -321,16 +334,17 @@ namespace JaldaRel.CustomControls
         private ListViewItemEx GetHiddenItemByIndex(int i)
         {
             // Returns null if i is past the position list or no hidden entry has that index. For
-            // equal indexes the first dictionary match wins.
+            // equal indexes the nth position holding it takes the nth dictionary match.
             if (i >= hiddenItemsPositions.Count)
             {
                 return null;
             }
 
             int index = hiddenItemsPositions[i];
+            int skip = hiddenItemsPositions.GetRange(0, i).FindAll(p => p == index).Count;
             foreach (var item in HiddenItems)
             {
-                if (item.Value.Equals(index))
+                if (item.Value.Equals(index) && skip-- == 0)
                 {
                     return item.Key;
                 }

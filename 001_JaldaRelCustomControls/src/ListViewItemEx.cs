@@ -440,8 +440,8 @@ namespace JaldaRel.CustomControls
         /// <returns>0 if objects are equal, and 1 if objects are not equal.</returns>
         public int CompareTo(object obj)
         {
-            // Returns only 0 or 1, never a negative value, and obj must not be null.
-            return obj.Equals(this) ? 0 : 1;
+            // Returns only 0 or 1, never a negative value; null is not equal and gives 1.
+            return Equals(obj) ? 0 : 1;
         }
 
         /// <summary>

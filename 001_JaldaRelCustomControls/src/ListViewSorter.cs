@@ -62,10 +62,9 @@ namespace JaldaRel.CustomControls
                 return 0;
             }
 
-            // lvi1 is o2 and lvi2 is o1. With Ascending the result is string.Compare of o2's text
-            // with o1's text.
-            var lvi1 = (ListViewItemEx)o2;
-            var lvi2 = (ListViewItemEx)o1;
+            // With Ascending the result is string.Compare of o1's text with o2's text.
+            var lvi1 = (ListViewItemEx)o1;
+            var lvi2 = (ListViewItemEx)o2;
 
             string strVal;
             // Controls and subitems compare by Text and other values by ToString (Mono's
@@ -80,7 +79,7 @@ namespace JaldaRel.CustomControls
                 strVal = (lvi1.SubItems[ByColumn] as ListViewItem.ListViewSubItem)?.Text ?? lvi1.SubItems[ByColumn].ToString();
             }
             string strVal1;
-            if (lvi1.SubItems[ByColumn] is Control)
+            if (lvi2.SubItems[ByColumn] is Control)
             {
                 strVal1 = ((Control)lvi2.SubItems[ByColumn]).Text;
             }

@@ -88,7 +88,7 @@ namespace JaldaRel.Logger
 				GetExceptionBody(exception, ref errorText, ref stackTrace);
 				errorText = errorText + Environment.NewLine + "Stack trace: " + Environment.NewLine + stackTrace;
 
-				Trace.WriteLine(string.Format("[{0}] Log type \"{1}\": {2}", DateTime.Now.ToString(_dateTimeFormat), type,
+				Trace.WriteLine(string.Format("[{0}] Log type \"{1}\": {2}", DateTime.Now.ToString(DateTimeFormatMonthDayPattern, _dateTimeFormat), type,
 					errorText));
 			}
 			catch (Exception)
@@ -107,7 +107,7 @@ namespace JaldaRel.Logger
 					InitTrace();
 				}
 
-				Trace.WriteLine(string.Format("[{0}] Log type \"{1}\": {2}", DateTime.Now.ToString(_dateTimeFormat), type,
+				Trace.WriteLine(string.Format("[{0}] Log type \"{1}\": {2}", DateTime.Now.ToString(DateTimeFormatMonthDayPattern, _dateTimeFormat), type,
 					message));
 			}
 			catch (Exception)
@@ -123,20 +123,26 @@ namespace JaldaRel.Logger
 
 		public static void LogEvent(string message, LogErrorTypes type)
 		{
-			// Creating an event source needs administrative rights, so the first call without them
-			// throws out of this method.
-			if (!EventLog.SourceExists("PSTSplitter"))
+			// Creating an event source needs administrative rights; without them the entry is lost,
+			// and nothing is thrown into the caller.
+			try
 			{
-				EventLog.CreateEventSource("PSTSplitter", "Application");
+				if (!EventLog.SourceExists("PSTSplitter"))
+				{
+					EventLog.CreateEventSource("PSTSplitter", "Application");
+				}
+				using (var eventLog = new EventLog { Source = "PSTSplitter" })
+				{
+					EventLogEntryType logStatus = type == LogErrorTypes.Error || type == LogErrorTypes.Exception
+						? EventLogEntryType.Error
+						: type == LogErrorTypes.Warning
+							? EventLogEntryType.Warning
+							: EventLogEntryType.Information;
+					eventLog.WriteEntry(message, logStatus);
+				}
 			}
-			var eventLog = new EventLog { Source = "PSTSplitter" };
-
-			EventLogEntryType logStatus = type == LogErrorTypes.Error || type == LogErrorTypes.Exception
-				? EventLogEntryType.Error
-				: type == LogErrorTypes.Warning
-					? EventLogEntryType.Warning
-					: EventLogEntryType.Information;
-			eventLog.WriteEntry(message, logStatus);
+			catch (Exception)
+			{ }
 		}
 
 		private static void GetExceptionBody(Exception err, ref string errorText, ref string stackTrace)

@@ -848,7 +848,16 @@ namespace JaldaRel.Splitter
                                 break;
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception exception)
+                    {
+                        var message = string.Format(ErrorTexts.WarningFailedToCollectItems, folderPath);
+
+                        Logger.Logger.Log(message, LogErrorTypes.Warning);
+                        Logger.Logger.Log(exception, LogErrorTypes.Warning);
+
+                        if (!WarningList.Contains(message))
+                            WarningList.Add(message);
+                    }
                     finally
                     {
                         RedemptionHelper.ReleaseComObject(outlookTable);

@@ -134,6 +134,7 @@ namespace PstSplitter
                 {
                     formSelectOutlookFolders.ShowDialog((PstInfo) e.Item.Tag, ref currentFilters, redemptionHelper);
                 }
+                formSelectOutlookFolders.Dispose();
             }
         }
 
