@@ -250,7 +250,7 @@ namespace JaldaRel.Splitter
         /// <param name="settings">Settings, depends on splitting type</param>
         /// <param name="folderType">Type of default folder</param>
         /// <param name="folder">Redemption folder</param>
-        private void AddRestrictions(ref MAPITable table, SplitTypes splitType, object settings, RestrictionFolderType FolderType, RDOFolder folder)
+        private void AddRestrictions(ref MAPITable table, SplitTypes splitType, object settings, RestrictionFolderType folderType, RDOFolder folder)
         {
             try
             {
@@ -258,12 +258,12 @@ namespace JaldaRel.Splitter
                 {
                     case SplitTypes.Auto:
                         AutoArchive autoArchiveSettings = (AutoArchive)settings;
-                        AddRestrictionDate(ref table, autoArchiveSettings.CleanInterval, autoArchiveSettings.CleanIntervalType, FolderType, folder);
+                        AddRestrictionDate(ref table, autoArchiveSettings.CleanInterval, autoArchiveSettings.CleanIntervalType, folderType, folder);
                         break;
                     case SplitTypes.Date:
                         SplitDate dateSettings = (SplitDate)settings;
                         if (dateSettings.SplitByCustomDate)
-                            AddDateRestrictionsByFolder(ref table, dateSettings.FromDate, dateSettings.TillDate, FolderType, folder);
+                            AddDateRestrictionsByFolder(ref table, dateSettings.FromDate, dateSettings.TillDate, folderType, folder);
                         break;
                     case SplitTypes.Size:
                         break;
@@ -659,65 +659,59 @@ namespace JaldaRel.Splitter
                 mapiUtils = new MAPIUtils();
                 string entryId = mapiUtils.HrArrayToString(row.GetValue(columnIndexes["EntryID"]));
 
-                object obItemList;
-                string psPropTagName;
+                string accountName;
                 switch (splitType)
                 {
                     case SplitTypes.Date:
 
                         if (((SplitDate)settings).SplitByCustomDate)
                         {
-                            obItemList = itemList;
-                            if (!((Dictionary<string, List<string>>)obItemList).ContainsKey(folderPath))
+                            var dicItemList = (Dictionary<string, List<string>>)itemList;
+                            if (!dicItemList.ContainsKey(folderPath))
 
-                                ((Dictionary<string, List<string>>)obItemList).Add(folderPath, new List<string>());
-                            ((Dictionary<string, List<string>>)obItemList)[folderPath].Add(entryId);
+                                dicItemList.Add(folderPath, new List<string>());
+                            dicItemList[folderPath].Add(entryId);
                         }
                         else
                         {
                             var date = DateTime.MinValue;
                             // The date is read from the column that belongs to the folder type. A
                             // value that is not a DateTime leaves the date at MinValue.
-                            var statndardDate = row.GetValue(columnIndexes[GetPropertyNameFromRestrictionType(type)]);
-                            if (statndardDate != null && statndardDate is DateTime)
-                                date = (DateTime)statndardDate;
+                            var standardDate = row.GetValue(columnIndexes[GetPropertyNameFromRestrictionType(type)]);
+                            if (standardDate != null && standardDate is DateTime)
+                                date = (DateTime)standardDate;
 
                             // && binds tighter than ||. So an item falls back to CreationDate when
                             // no date was read, or when it is a task whose date is MaxValue.
                             if (date == DateTime.MinValue || date == DateTime.MaxValue && type == RestrictionFolderType.Tasks)
                                 date = (DateTime)row.GetValue(columnIndexes["CreationDate"]);
 
-                            obItemList = itemList;
-                            ((List<SplitDateItem>)obItemList).Add(new SplitDateItem(folderPath, entryId, date.ToLocalTime()));
+                            ((List<SplitDateItem>)itemList).Add(new SplitDateItem(folderPath, entryId, date.ToLocalTime()));
                         }
-                        itemList = obItemList;
                         break;
                     case SplitTypes.OutlookAccount:
                         {
-                        psPropTagName = row.GetValue(columnIndexes["InternetAccountName"]).ToString();
+                        accountName = row.GetValue(columnIndexes["InternetAccountName"]).ToString();
                         // When the account-name property is missing, the row holds the error value
                         // instead of a string. It is compared as its decimal text, and such items
                         // are grouped under "no_account".
-                        if (psPropTagName.Equals(unchecked((int)0x8004010F).ToString(CultureInfo.InvariantCulture)))
-                            psPropTagName = "no_account";
+                        if (accountName.Equals(unchecked((int)0x8004010F).ToString(CultureInfo.InvariantCulture)))
+                            accountName = "no_account";
 
                         var dicItemList = (Dictionary<string, Dictionary<string, List<string>>>)itemList;
-                        if (!dicItemList.ContainsKey(psPropTagName))
-                            dicItemList.Add(psPropTagName, new Dictionary<string, List<string>>());
-                        if (!dicItemList[psPropTagName].ContainsKey(folderPath))
-                            dicItemList[psPropTagName].Add(folderPath, new List<string>());
+                        if (!dicItemList.ContainsKey(accountName))
+                            dicItemList.Add(accountName, new Dictionary<string, List<string>>());
+                        if (!dicItemList[accountName].ContainsKey(folderPath))
+                            dicItemList[accountName].Add(folderPath, new List<string>());
 
-                        dicItemList[psPropTagName][folderPath].Add(entryId);
-                        itemList = dicItemList;
+                        dicItemList[accountName][folderPath].Add(entryId);
                         }
                         break;
                     case SplitTypes.Size:
                         // The cast assumes the MessageSize column holds an int. Any other value
                         // throws and is logged as a failure to add that item.
                         int size = (int)row.GetValue(columnIndexes["MessageSize"]);
-                        obItemList = itemList;
-                        ((List<SplitSizeItem>)obItemList).Add(new SplitSizeItem(folderPath, entryId, size));
-                        itemList = obItemList;
+                        ((List<SplitSizeItem>)itemList).Add(new SplitSizeItem(folderPath, entryId, size));
                         break;
                     case SplitTypes.SelectedFolders:
                         if (((SplitSelectedFolders)settings).SplitType != SplitSelectedFoldersSplitTypes.SplitByFolders)
@@ -739,8 +733,6 @@ namespace JaldaRel.Splitter
                                 subFolders[itemPath].Add(folderPath, new List<string>());
 
                             subFolders[itemPath][folderPath].Add(entryId);
-
-                            itemList = subFolders;
                         }
                         else
                         {
@@ -748,8 +740,6 @@ namespace JaldaRel.Splitter
                             if (!dicItemList.ContainsKey(folderPath))
                                 dicItemList.Add(folderPath, new List<string>());
                             dicItemList[folderPath].Add(entryId);
-
-                            itemList = dicItemList;
                         }
                         break;
 
@@ -833,7 +823,7 @@ namespace JaldaRel.Splitter
 
                         var row = (Array)outlookTable.GetRow();
 
-                        progressReporter.CollectingItemsFolder = ((RDOFolder2)folder).FolderPath;
+                        progressReporter.CollectingItemsFolder = folderPath;
                         backgroundWorker.ReportProgress(progressReporter.CurrentProgress, progressReporter);
                         // Counts the matched rows after the filter, not the rows actually added,
                         // so cancelling midway still counts the whole folder.
@@ -841,7 +831,7 @@ namespace JaldaRel.Splitter
 
                         while (row != null)
                         {
-                            ItemListAdd(ref settings, ((RDOFolder2)folder).FolderPath, splitType, row, redemptionHelper.GetFolderRestrictionType(folder));
+                            ItemListAdd(ref settings, folderPath, splitType, row, redemptionHelper.GetFolderRestrictionType(folder));
                             row = (Array)outlookTable.GetRow();
 
                             if (backgroundWorker.CancellationPending)
@@ -920,14 +910,14 @@ namespace JaldaRel.Splitter
         {
             var dic = new Dictionary<string, Dictionary<string, List<string>>>();
 
-            SplitSize x = (SplitSize)splitSizeSettings;
+            SplitSize sizeSettings = (SplitSize)splitSizeSettings;
             var fileName = Path.GetFileNameWithoutExtension(pstPath);
 
             // The limit is in bytes, and each item is counted as its MessageSize plus a fixed
             // per-item allowance. The allowance is 1638 bytes when OldOutlook is set and 6591
             // bytes otherwise. With OldOutlook the limit is always 1638 MB, whatever Size says.
-            long sizeToSplit = x.OldOutlook ? GetActualSplitSize(1638, SizeTypes.MB) : GetActualSplitSize(x.Size, x.SizeType);
-            int itemOverhead = x.OldOutlook ? 1638 : 6591;
+            long sizeToSplit = sizeSettings.OldOutlook ? GetActualSplitSize(1638, SizeTypes.MB) : GetActualSplitSize(sizeSettings.Size, sizeSettings.SizeType);
+            int itemOverhead = sizeSettings.OldOutlook ? 1638 : 6591;
 
             long currentFileSize = 0;
             var items = itemList as List<SplitSizeItem>;
@@ -998,8 +988,7 @@ namespace JaldaRel.Splitter
                 default:
                     // For an unknown interval type every date compares as not older, so all items
                     // end up in one file.
-                    var date = DateTime.MinValue;
-                    return date.Date;
+                    return DateTime.MinValue;
             }
         }
 
@@ -1015,7 +1004,7 @@ namespace JaldaRel.Splitter
             // With any other order, items would be cut into many small files.
             var dic = new Dictionary<string, Dictionary<string, List<string>>>();
 
-            SplitDate x = (SplitDate)splitDateSettings;
+            SplitDate dateSettings = (SplitDate)splitDateSettings;
             var fileName = Path.GetFileNameWithoutExtension(pstPath);
 
             DateTime newestDate = DateTime.MinValue;
@@ -1028,7 +1017,7 @@ namespace JaldaRel.Splitter
                 if (newestDate == DateTime.MinValue)
                 {
                     newestDate = item.LastModificationTime;
-                    compareDate = GetSplitDateCompareDate(newestDate, x.Interval, x.IntervalType);
+                    compareDate = GetSplitDateCompareDate(newestDate, dateSettings.Interval, dateSettings.IntervalType);
                     compareDate.ToLocalTime();
                 }
 
@@ -1048,7 +1037,7 @@ namespace JaldaRel.Splitter
                     // becomes the newest date for a new window of the same length, so periods with
                     // no items do not create empty files.
                     newestDate = item.LastModificationTime;
-                    compareDate = GetSplitDateCompareDate(newestDate, x.Interval, x.IntervalType);
+                    compareDate = GetSplitDateCompareDate(newestDate, dateSettings.Interval, dateSettings.IntervalType);
 
                     dic.Add(fileName + (dic.Count), new Dictionary<string, List<string>>());
                     if (!dic[fileName + (dic.Count - 1)].ContainsKey(item.FolderPath))
@@ -1072,7 +1061,7 @@ namespace JaldaRel.Splitter
         {
             RDOSession session = null;
             RDOPstStore destinationStore = null;
-            RDOStore RootDestinationStore = null;
+            RDOStore rootDestinationStore = null;
             RDOFolder destinationParentFolder = null;
             RDOFolder destinationSubFolder = null;
             RDOFolder sourceSubFolder = null;
@@ -1153,7 +1142,7 @@ namespace JaldaRel.Splitter
                             WarningList.Add(message);
                     }
 
-                    RootDestinationStore = destinationStore;
+                    rootDestinationStore = destinationStore;
                     destinationParentFolder = destinationStore.IPMRootFolder;
                     foreach (var item in itemList.Keys)
                     {
@@ -1164,7 +1153,7 @@ namespace JaldaRel.Splitter
 
                             sourceSubFolder = RedemptionHelper.GetFolderFromPath(ref store, item);
                             sourceItems = sourceSubFolder.Items;
-                            destinationSubFolder = RedemptionHelper.GetFolderFromPath(ref RootDestinationStore, item);
+                            destinationSubFolder = RedemptionHelper.GetFolderFromPath(ref rootDestinationStore, item);
                             if (destinationSubFolder == null)
                             {
                                 // Missing destination folders are created to mirror the source
@@ -1214,12 +1203,12 @@ namespace JaldaRel.Splitter
                 }   // Auto splitting
                 else
                 {
-                    var splitUnsorted = (SplittingSettings)splittingSettings;
-                    string destinationPath = Path.Combine(splitUnsorted.DestinationFolder, string.Format("{0}", fileName));
+                    var settings = (SplittingSettings)splittingSettings;
+                    string destinationPath = Path.Combine(settings.DestinationFolder, fileName);
                     // The name is made unique, so each call creates a new destination file.
                     destinationPath = GetDestinationFileName(destinationPath);
 
-                    if (splitUnsorted.Connect)
+                    if (settings.Connect)
                     {
                         if (!redemptionHelper.RdoSession.LoggedOn)
                             redemptionHelper.RdoSession.Logon();
@@ -1270,7 +1259,7 @@ namespace JaldaRel.Splitter
                             WarningList.Add(message);
                     }
 
-                    RootDestinationStore = destinationStore;
+                    rootDestinationStore = destinationStore;
                     destinationParentFolder = destinationStore.IPMRootFolder;
                     foreach (var item in itemList.Keys)
                     {
@@ -1281,7 +1270,7 @@ namespace JaldaRel.Splitter
 
                             sourceSubFolder = RedemptionHelper.GetFolderFromPath(ref store, item);
                             sourceItems = sourceSubFolder.Items;
-                            destinationSubFolder = RedemptionHelper.GetFolderFromPath(ref RootDestinationStore, item);
+                            destinationSubFolder = RedemptionHelper.GetFolderFromPath(ref rootDestinationStore, item);
                             if (destinationSubFolder == null)
                             {
                                 destinationSubFolder = RedemptionHelper.CreateFolder(ref destinationStore, ref store, item, RedemptionHelper.GetRdoFolderTypeFromItemType(sourceSubFolder.DefaultMessageClass));
@@ -1293,7 +1282,7 @@ namespace JaldaRel.Splitter
                             // The source file keeps its items with Copy. This is why the
                             // SplitDate, SplitOutlookAccount, SplitSelectedFolders and SplitSize
                             // methods skip the backup when Copy is set.
-                            if (splitUnsorted.Copy)
+                            if (settings.Copy)
                                 sourceItems.CopyMultiple(itemList[item].ToArray(), destinationSubFolder);
                             else
                                 sourceItems.MoveMultiple(itemList[item].ToArray(), destinationSubFolder);
@@ -1342,7 +1331,7 @@ namespace JaldaRel.Splitter
             finally
             {
                 RedemptionHelper.ReleaseComObject(destinationParentFolder);
-                RedemptionHelper.ReleaseComObject(RootDestinationStore);
+                RedemptionHelper.ReleaseComObject(rootDestinationStore);
                 RedemptionHelper.ReleaseComObject(destinationStore);
                 RedemptionHelper.ReleaseComObject(destinationRdoStores);
                 RedemptionHelper.ReleaseComObject(destinationSession);
