@@ -371,9 +371,9 @@ namespace JaldaRel.CustomControls
             // Buffer of one int per column, freed on both return paths. A zero result from the
             // message yields null.
             IntPtr order = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(int)) * Columns.Count);
-            IntPtr lParam = Unmanaged.SendMessage(Handle, Unmanaged.LVM_GETCOLUMNORDERARRAY,
+            IntPtr result = Unmanaged.SendMessage(Handle, Unmanaged.LVM_GETCOLUMNORDERARRAY,
                                         new IntPtr(Columns.Count), order);
-            if (lParam.ToInt32() == 0)
+            if (result.ToInt32() == 0)
             {
                 Marshal.FreeHGlobal(order);
                 return null;
@@ -449,10 +449,9 @@ namespace JaldaRel.CustomControls
         [System.Diagnostics.DebuggerStepThrough]
         protected override void WndProc(ref Message m)
         {
-            var msg = m.Msg;
             // For message 0xF in Details view, every embedded control is placed before the base
             // handles the message.
-            if (msg == 0xF && View == View.Details)
+            if (m.Msg == 0xF && View == View.Details)
             {
                 foreach (EmbeddedControl ec in embeddedControls)
                 {
@@ -538,7 +537,7 @@ namespace JaldaRel.CustomControls
         /// Raises the <see cref="E:EcClicked"/> event.
         /// </summary>
         /// <param name="e"><see cref="EcClickedEventArgs"/> that contains the event data.</param>
-        protected virtual void OnMyEvent(EcClickedEventArgs e)
+        protected virtual void OnEcClicked(EcClickedEventArgs e)
         {
             if (EcClicked != null)
             {
@@ -559,8 +558,7 @@ namespace JaldaRel.CustomControls
                 {
                     SelectedItems.Clear();
                     ec.Item.Selected = true;
-                    EcClickedEventArgs args = new EcClickedEventArgs(ec.Control, ec.Item);
-                    OnMyEvent(args);
+                    OnEcClicked(new EcClickedEventArgs(ec.Control, ec.Item));
                 }
             }
         }

@@ -94,9 +94,7 @@ namespace JaldaRel.CustomControls
                     {
                         // Column is the control's position in SubItems. IndexOf returns the first
                         // occurrence.
-                        var x = item.SubItems.IndexOf(subItem);
-                        var y = Items.Count - 1;
-                        listView.AddEmbeddedControl((Control)subItem, x, y);
+                        listView.AddEmbeddedControl((Control)subItem, item.SubItems.IndexOf(subItem), Items.Count - 1);
                     }
                 }
             }
@@ -116,9 +114,7 @@ namespace JaldaRel.CustomControls
                 {
                     if (subItem is Control)
                     {
-                        var x = item.SubItems.IndexOf(subItem);
-                        var y = index;
-                        listView.AddEmbeddedControl((Control)subItem, x, y);
+                        listView.AddEmbeddedControl((Control)subItem, item.SubItems.IndexOf(subItem), index);
                     }
                 }
             }

@@ -30,12 +30,12 @@ namespace JaldaRel.CustomControls
         /// <summary>
         /// Initializes a new instance of the ListViewItemEx class with an array of controls already added.
         /// </summary>
-        /// <param name="control">Collection of controls to be added.</param>
-        public ListViewItemEx(params Control[] control)
+        /// <param name="controls">Collection of controls to be added.</param>
+        public ListViewItemEx(params Control[] controls)
         {
-            foreach (var controlItem in control)
+            foreach (var control in controls)
             {
-                SubItems.Add(controlItem);
+                SubItems.Add(control);
                 base.SubItems.Add(string.Empty);
             }
         }

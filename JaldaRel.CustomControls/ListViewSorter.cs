@@ -66,32 +66,32 @@ namespace JaldaRel.CustomControls
             var lvi1 = (ListViewItemEx)o1;
             var lvi2 = (ListViewItemEx)o2;
 
-            string strVal;
+            string text1;
             // Controls and subitems compare by Text and other values by ToString (Mono's
             // ListViewSubItem.ToString gives the same text for every row). ByColumn must be below
             // both items' SubItems count, or the indexer throws.
             if (lvi1.SubItems[ByColumn] is Control)
             {
-                strVal = ((Control)lvi1.SubItems[ByColumn]).Text;
+                text1 = ((Control)lvi1.SubItems[ByColumn]).Text;
             }
             else
             {
-                strVal = (lvi1.SubItems[ByColumn] as ListViewItem.ListViewSubItem)?.Text ?? lvi1.SubItems[ByColumn].ToString();
+                text1 = (lvi1.SubItems[ByColumn] as ListViewItem.ListViewSubItem)?.Text ?? lvi1.SubItems[ByColumn].ToString();
             }
-            string strVal1;
+            string text2;
             if (lvi2.SubItems[ByColumn] is Control)
             {
-                strVal1 = ((Control)lvi2.SubItems[ByColumn]).Text;
+                text2 = ((Control)lvi2.SubItems[ByColumn]).Text;
             }
             else
             {
-                strVal1 = (lvi2.SubItems[ByColumn] as ListViewItem.ListViewSubItem)?.Text ?? lvi2.SubItems[ByColumn].ToString();
+                text2 = (lvi2.SubItems[ByColumn] as ListViewItem.ListViewSubItem)?.Text ?? lvi2.SubItems[ByColumn].ToString();
             }
 
             // The order is read from lvi1's list view, so the item must belong to one.
             var retVal = lvi1.ListView.Sorting == SortOrder.Ascending
-                             ? string.Compare(strVal, strVal1)
-                             : string.Compare(strVal1, strVal);
+                             ? string.Compare(text1, text2)
+                             : string.Compare(text2, text1);
 
             LastSort = ByColumn;
             return retVal;
