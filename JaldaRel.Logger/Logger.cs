@@ -52,12 +52,12 @@ namespace JaldaRel.Logger
 					Directory.CreateDirectory(filePathDirectory);
 				}
 
-				var myTextListener = new TextWriterTraceListener(logFilePath);
+				var textListener = new TextWriterTraceListener(logFilePath);
 				// Contains checks for this same instance, which is new each time, so it never
 				// finds a match and every successful call adds another listener.
-				if (!Trace.Listeners.Contains(myTextListener))
+				if (!Trace.Listeners.Contains(textListener))
 				{
-					Trace.Listeners.Add(myTextListener);
+					Trace.Listeners.Add(textListener);
 				}
 
 				// AutoFlush writes each entry to disk immediately, so entries are not lost if the
@@ -116,9 +116,9 @@ namespace JaldaRel.Logger
 			}
 		}
 
-		public static void LogEvent(Exception excepton, LogErrorTypes type)
+		public static void LogEvent(Exception exception, LogErrorTypes type)
 		{
-			LogEvent(excepton.ToString(), type);
+			LogEvent(exception.ToString(), type);
 		}
 
 		public static void LogEvent(string message, LogErrorTypes type)
